@@ -105,7 +105,7 @@ namespace FenriTra
                             folderPath = folderPath.Replace(@"\INBOX", "");
                             folderPath = folderPath.Replace(@"\_user", "");
 
-                            string[] folderPathNames = folderPath.Split(Path.DirectorySeparatorChar);
+                            string[] folderPathNames = folderPath.Split('\\');
                             foreach (var folderPathName in folderPathNames)
                             {
                                 if (!string.IsNullOrEmpty(folderPathName))
@@ -129,7 +129,7 @@ namespace FenriTra
                             folderPath = folderPath.Replace("/", "\\");
                             folderPath = folderPath.Replace(@"\INBOX", "");
                             folderPath = folderPath.Replace(@"\_user", "");
-                            string[] folderPathNames = folderPath.Split(Path.DirectorySeparatorChar);
+                            string[] folderPathNames = folderPath.Split('\\');
                             foreach (var folderPathName in folderPathNames)
                             {
                                 if (!string.IsNullOrEmpty(folderPathName))
@@ -152,7 +152,7 @@ namespace FenriTra
                             folderPath = folderPath.Replace("/", "\\");
                             folderPath = folderPath.Replace(@"\INBOX", "");
                             folderPath = folderPath.Replace(@"\_user", "");
-                            string[] folderPathNames = folderPath.Split(Path.DirectorySeparatorChar);
+                            string[] folderPathNames = folderPath.Split('\\');
                             foreach (var folderPathName in folderPathNames)
                             {
                                 if (!string.IsNullOrEmpty(folderPathName))
@@ -174,7 +174,7 @@ namespace FenriTra
                             folderPath = folderPath.Replace("/", "\\");
                             folderPath = folderPath.Replace(@"\INBOX", "");
                             folderPath = folderPath.Replace(@"\_user", "");
-                            string[] folderPathNames = folderPath.Split(Path.DirectorySeparatorChar);
+                            string[] folderPathNames = folderPath.Split('\\');
                             foreach (var folderPathName in folderPathNames)
                             {
                                 if (!string.IsNullOrEmpty(folderPathName))
@@ -197,7 +197,7 @@ namespace FenriTra
                             folderPath = folderPath.Replace(@"\INBOX", "");
                             folderPath = folderPath.Replace(@"\_user", "");
 
-                            string[] folderPathNames = folderPath.Split(Path.DirectorySeparatorChar);
+                            string[] folderPathNames = folderPath.Split('\\');
                             foreach (var folderPathName in folderPathNames)
                             {
                                 if (!string.IsNullOrEmpty(folderPathName))
@@ -220,7 +220,7 @@ namespace FenriTra
                             folderPath = folderPath.Replace(@"\INBOX", "");
                             folderPath = folderPath.Replace(@"\_user", "");
 
-                            string[] folderPathNames = folderPath.Split(Path.DirectorySeparatorChar);
+                            string[] folderPathNames = folderPath.Split('\\');
                             foreach (var folderPathName in folderPathNames)
                             {
                                 if (!string.IsNullOrEmpty(folderPathName))
@@ -244,7 +244,7 @@ namespace FenriTra
                             folderPath = folderPath.Replace(@"\INBOX", "");
                             folderPath = folderPath.Replace(@"\_user", "");
 
-                            string[] folderPathNames = folderPath.Split(Path.DirectorySeparatorChar);
+                            string[] folderPathNames = folderPath.Split('\\');
                             foreach (var folderPathName in folderPathNames)
                             {
                                 if (!string.IsNullOrEmpty(folderPathName))
@@ -267,7 +267,7 @@ namespace FenriTra
                             folderPath = folderPath.Replace(@"\INBOX", "");
                             folderPath = folderPath.Replace(@"\_user", "");
 
-                            string[] folderPathNames = folderPath.Split(Path.DirectorySeparatorChar);
+                            string[] folderPathNames = folderPath.Split('\\');
                             foreach (var folderPathName in folderPathNames)
                             {
                                 if (!string.IsNullOrEmpty(folderPathName))
@@ -357,7 +357,7 @@ namespace FenriTra
 
                             // In limit mode the break happens when i reaches 31, so at most 31
                             // messages (indexes 0 to 30) are saved per folder.
-                            if (cancelRequested || (ImportLimitMode == "Yes" && i > 30))
+                            if (cancelRequested || (ImportLimitMode == StringTable.Strings.Get(1730) && i > 30))
                             {
                                 break;
                             }
@@ -495,7 +495,7 @@ namespace FenriTra
             {
                 // Opens the output folder in Explorer and then moves the wizard to the final page,
                 // even when the run was cancelled.
-                Process.Start(OutputPath);
+                OpenOutputFolder();
                 wizard.ClickNext();
                 nextButton.Text = "Convert";
                 messageLabel.Text = "All Folders are downloaded. ";
@@ -505,7 +505,7 @@ namespace FenriTra
             }
             else
             {
-                Process.Start(OutputPath);
+                OpenOutputFolder();
                 wizard.ClickNext();
                 nextButton.Text = "Convert";
                 messageLabel.Text = "All Folders are downloaded. ";

@@ -154,6 +154,7 @@ namespace FenriTra
   private System.Windows.Forms.ToolStripStatusLabel statusStripLabel;
   private Panel separatorPanel;
   private bool connectingThreadActive;
+  private System.Net.Security.RemoteCertificateValidationCallback certificateCallback;
 
   public bool connecting_thread
   {
@@ -164,6 +165,7 @@ namespace FenriTra
   public Form1()
   {
    InitializeComponent();
+   controlUpdater = new UpdateControlDelegate(UpdateControlCall);
   }
 
   private void StartCpuTimer()
@@ -494,6 +496,182 @@ namespace FenriTra
 
    // Return the hexadecimal string.
    return sBuilder.ToString();
+  }
+
+  private void Read_Data_MapData()
+  {
+   versionComboBox.Items.Add(selectedServerType);
+  }
+
+  /// <summary>
+  /// Invoked from the licence worker so that the check runs on the UI thread.
+  /// </summary>
+  private void view_startup_menu()
+  {
+   CheckActivationWorker(this, null);
+  }
+
+  private byte[] DecodeLicenseData(string licenseData)
+  {
+   return Convert.FromBase64String(licenseData);
+  }
+
+  private string DecryptLicenseData(byte[] licenseData)
+  {
+   return Encoding.UTF8.GetString(System.Security.Cryptography.ProtectedData.Unprotect(licenseData, null, System.Security.Cryptography.DataProtectionScope.CurrentUser));
+  }
+
+  private int GetFolderImageIndex(string name, string type)
+  {
+   int imageIndex = folderImageList.Images.IndexOfKey(name);
+   return imageIndex >= 0 ? imageIndex : folderImageList.Images.IndexOfKey(type);
+  }
+
+  private void CreatePST(string path, string name)
+  {
+   pstFilePath = System.IO.Path.Combine(path, name + ".pst");
+   personalStorage = Aspose.Email.Storage.Pst.PersonalStorage.Create(pstFilePath, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
+   isPstCreated = true;
+  }
+
+  /// <summary>
+  /// Walks the backslash-separated path under the store's root folder, creating what is missing.
+  /// </summary>
+  private Aspose.Email.Storage.Pst.FolderInfo AddFolder(string folderPath, string containerClass)
+  {
+   Aspose.Email.Storage.Pst.FolderInfo folder = personalStorage.RootFolder;
+   foreach (string folderName in folderPath.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
+   {
+    folder = folder.GetSubFolder(folderName) ?? folder.AddSubFolder(folderName, containerClass);
+   }
+   return folder;
+  }
+
+  private void ReleaseStore()
+  {
+   if (personalStorage != null)
+   {
+    personalStorage.Dispose();
+    personalStorage = null;
+   }
+  }
+
+  private void connectButton_Click(object sender, EventArgs e)
+  {
+   username = usernameTextBox.Text;
+   if (!IsValidEmail(username))
+   {
+    MessageBox.Show("Enter the account as an e-mail address.");
+    return;
+   }
+   InstallCertificateCallback();
+   imapClient.Host = serverTextBox.Text;
+   imapClient.Port = 993;
+   imapClient.SecurityOptions = Aspose.Email.Clients.SecurityOptions.SSLImplicit;
+   imapClient.Username = username;
+   imapClient.Password = passwordTextBox.Text;
+   if (ReloadFolderTree())
+    wizard.ClickNext();
+  }
+
+  private void refreshFoldersButton_Click(object sender, EventArgs e)
+  {
+   ReloadFolderTree();
+  }
+
+  /// <summary>
+  /// Lists the mailbox again under a root node named after the account; shows the error and
+  /// returns false when the server cannot be reached or refuses the login.
+  /// </summary>
+  private bool ReloadFolderTree()
+  {
+   loadingCircle.Active = true;
+   try
+   {
+    rootImapFolder = imapClient.GetFolderInfo("");
+    folderTreeView.Nodes.Clear();
+    userMailBoxFolder.Clear();
+    TreeNode rootNode = folderTreeView.Nodes.Add(username, username);
+    LoadFolderTree(rootNode, rootImapFolder, null);
+    rootNode.ExpandAll();
+    return true;
+   }
+   catch (Exception ex)
+   {
+    MessageBox.Show(ex.Message);
+    return false;
+   }
+   finally
+   {
+    loadingCircle.Active = false;
+   }
+  }
+
+  private void checkAllFoldersButton_Click(object sender, EventArgs e)
+  {
+   foreach (UserMailBoxFolder mailBoxFolder in userMailBoxFolder)
+   {
+    mailBoxFolder.FolderNode.Checked = sender == selectAllButton;
+   }
+  }
+
+  private void browseButton_Click(object sender, EventArgs e)
+  {
+   using (FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog())
+   {
+    if (folderBrowserDialog.ShowDialog() == DialogResult.OK)
+     outputPathTextBox.Text = folderBrowserDialog.SelectedPath;
+   }
+  }
+
+  /// <summary>
+  /// The export options are listed in RunBackup's order of formats.
+  /// </summary>
+  private void exportButton_Click(object sender, EventArgs e)
+  {
+   if (exportOptionsList.SelectedIndex < 0 || outputPathTextBox.Text == "")
+   {
+    MessageBox.Show("Choose an export format and an output folder.");
+    return;
+   }
+   OutputPath = outputPathTextBox.Text;
+   ExportFormat = new string[] { ".pst", ".eml", ".msg", ".emlx", ".htm", ".mht", ".pdf", ".mbox" }[exportOptionsList.SelectedIndex];
+   wizard.ClickNext();
+   StartCpuTimer();
+   exportWorker = new BackgroundWorker();
+   exportWorker.DoWork += new DoWorkEventHandler(RunBackup);
+   exportWorker.RunWorkerAsync();
+  }
+
+  /// <summary>
+  /// Opens the output folder. Mono's shell execute never hands a folder on to xdg-open, so there
+  /// xdg-open is started directly.
+  /// </summary>
+  private void OpenOutputFolder()
+  {
+   try
+   {
+    Process.Start(OutputPath);
+   }
+   catch (Win32Exception)
+   {
+    Process.Start("xdg-open", OutputPath);
+   }
+  }
+
+  private void cancelButton_Click(object sender, EventArgs e)
+  {
+   cancelRequested = true;
+  }
+
+  private void nextButton_Click(object sender, EventArgs e)
+  {
+   wizard.ClickNext();
+  }
+
+  private void backButton_Click(object sender, EventArgs e)
+  {
+   wizard.ClickBack();
   }
  }
 }
