@@ -208,7 +208,7 @@ namespace Aspose.Email.Mapi
         }
 
         /// <summary>The main headers, then the HTML body, or the text body as preformatted text.</summary>
-        internal string HtmlPage()
+        private string HtmlPage()
         {
             StringBuilder page = new StringBuilder("<html><head><meta charset=\"utf-8\"><title>" + WebUtility.HtmlEncode(Mime.Subject) + "</title></head><body>\n");
             foreach (string header in new[] { "From", "To", "Cc", "Date", "Subject" })
