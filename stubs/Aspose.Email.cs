@@ -174,16 +174,14 @@ namespace Aspose.Email.Mapi
         {
             using (FileStream file = File.Create(path))
             {
-                MemoryStream mimeText = new MemoryStream();
-                Mime.WriteTo(mimeText);
-                mimeText.Position = 0;
                 switch (options.Format)
                 {
                     case "msg":
-                        MsgKit.Converter.ConvertEmlToMsg(mimeText, file);
+                        MsgKit.Converter.ConvertEmlToMsg(MimeText(), file);
                         break;
                     case "EmlxFormat":
                         // Byte count line, the MIME text, then an XML property list.
+                        MemoryStream mimeText = MimeText();
                         Write(file, mimeText.Length + "\n");
                         mimeText.CopyTo(file);
                         Write(file, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<plist version=\"1.0\">\n<dict>\n\t<key>flags</key>\n\t<integer>0</integer>\n</dict>\n</plist>\n");
@@ -201,10 +199,18 @@ namespace Aspose.Email.Mapi
                         page.WriteTo(file);
                         break;
                     default:
-                        mimeText.CopyTo(file);
+                        Mime.WriteTo(file);
                         break;
                 }
             }
+        }
+
+        private MemoryStream MimeText()
+        {
+            MemoryStream mimeText = new MemoryStream();
+            Mime.WriteTo(mimeText);
+            mimeText.Position = 0;
+            return mimeText;
         }
 
         /// <summary>The main headers, then the HTML body, or the text body as preformatted text.</summary>
