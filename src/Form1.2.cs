@@ -4,6 +4,7 @@ using System;
 using System.Windows.Forms;
 using Aspose.Email.Clients.Imap;
 using Aspose.Email.Mapi;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -62,6 +63,9 @@ namespace FenriTra
             // Declared outside the loop so the same variable is disposed after each folder; it
             // stays null for every format but MBOX.
             MboxrdStorageWriter writer = null;
+            // Each folder that cannot be listed and each message that cannot be saved; they are
+            // reported when the run ends.
+            List<string> failures = new List<string>();
             foreach (UserMailBoxFolder currentUserMailBoxFolder in userMailBoxFolder)
             {
 
@@ -319,12 +323,13 @@ namespace FenriTra
                     ImapMessageInfoCollection messages = null;
                     try
                     {
-                        // If listing fails, messages stays null and the folder is skipped
-                        // silently, but the folder loop carries on.
+                        // If listing fails, messages stays null and the folder is skipped, but the
+                        // folder loop carries on.
                         messages = imapClient.ListMessages(currentUserMailBoxFolder.folder.Name);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        failures.Add(folderPath + ": " + ex.Message);
                     }
 
                     if (messages != null)
@@ -352,8 +357,20 @@ namespace FenriTra
                         {
                             // Each message is fetched and converted before the cancel and limit
                             // check, so one extra message is downloaded when the loop stops.
-                            MailMessage msg = imapClient.FetchMessage(messageInfo.UniqueId);
-                            MapiMessage message = MapiMessage.FromMailMessage(msg);
+                            MailMessage msg;
+                            MapiMessage message;
+                            try
+                            {
+                                msg = imapClient.FetchMessage(messageInfo.UniqueId);
+                                message = MapiMessage.FromMailMessage(msg);
+                            }
+                            catch (Exception ex)
+                            {
+                                // The run goes on, so the writer and the store are still released.
+                                failures.Add(folderPath + @"\" + i.ToString() + ": " + ex.Message);
+                                i = i + 1;
+                                continue;
+                            }
 
                             // In limit mode the break happens when i reaches 31, so at most 31
                             // messages (indexes 0 to 30) are saved per folder.
@@ -413,8 +430,9 @@ namespace FenriTra
                                                 writer.WriteMessage(msg);
                                             }
                                         }
-                                        catch
+                                        catch (Exception ex)
                                         {
+                                            failures.Add(folderPath + @"\" + i.ToString() + ": " + ex.Message);
                                         }
                                     }
                                     else if (ExportFormat == ".msg")
@@ -426,8 +444,9 @@ namespace FenriTra
                                     subject = message.Subject;
                                     message = null;
                                 }
-                                catch
+                                catch (Exception ex)
                                 {
+                                    failures.Add(folderPath + @"\" + i.ToString() + ": " + ex.Message);
                                 }
                             }
 
@@ -498,9 +517,13 @@ namespace FenriTra
                 OpenOutputFolder();
                 wizard.ClickNext();
                 nextButton.Text = "Convert";
-                messageLabel.Text = "All Folders are downloaded. ";
+                messageLabel.Text = failures.Count == 0 ? "All Folders are downloaded. " : "Folders or messages not saved: " + failures.Count + ". The first: " + failures[0];
                 nextButton.Enabled = true;
                 backButton.Enabled = false;
+                if (failures.Count > 0)
+                {
+                    MessageBox.Show(messageLabel.Text);
+                }
             }));
             }
             else
@@ -508,9 +531,13 @@ namespace FenriTra
                 OpenOutputFolder();
                 wizard.ClickNext();
                 nextButton.Text = "Convert";
-                messageLabel.Text = "All Folders are downloaded. ";
+                messageLabel.Text = failures.Count == 0 ? "All Folders are downloaded. " : "Folders or messages not saved: " + failures.Count + ". The first: " + failures[0];
                 nextButton.Enabled = true;
                 backButton.Enabled = false;
+                if (failures.Count > 0)
+                {
+                    MessageBox.Show(messageLabel.Text);
+                }
             }
         }
 
@@ -568,7 +595,7 @@ namespace FenriTra
         {
             try
             {
-                // A failure here drops this whole level and everything below it without notice.
+                // A failure here drops this whole level and everything below it; the error is shown.
                 ImapFolderInfoCollection infos = imapClient.ListFolders(folderInfo.Name);
 
                 foreach (ImapFolderInfo childFolderInfo in infos)
@@ -610,8 +637,9 @@ namespace FenriTra
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(folderInfo.Name + ": " + ex.Message);
             }
         }
     }

@@ -188,12 +188,14 @@ namespace FenriTra
 
   public int getCPUCOunter()
   {
-   PerformanceCounter PC = new PerformanceCounter(StringTable.Strings.Get(1826), StringTable.Strings.Get(1848), StringTable.Strings.Get(1884));
-   PC.NextValue();
-   System.Threading.Thread.Sleep(1000);
-   int cpu_per = (int)PC.NextValue();
+   using (PerformanceCounter PC = new PerformanceCounter(StringTable.Strings.Get(1826), StringTable.Strings.Get(1848), StringTable.Strings.Get(1884)))
+   {
+    PC.NextValue();
+    System.Threading.Thread.Sleep(1000);
+    int cpu_per = (int)PC.NextValue();
 
-   return cpu_per;
+    return cpu_per;
+   }
   }
 
   public void UpdateControlCall(Control targetControl, string targetValue)

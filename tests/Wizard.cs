@@ -76,6 +76,18 @@ namespace FenriTra.Tests
         /// <summary>Clicks the button; returns the text of the message box it showed, or null.</summary>
         public string Click(string button)
         {
+            return CloseMessageBoxes(Get<Button>(button).PerformClick);
+        }
+
+        /// <summary>Waits for the finish page; returns the text of the message box the end of the
+        /// export showed, or null.</summary>
+        public string Finish()
+        {
+            return CloseMessageBoxes(() => PumpUntil(() => OnPage("finishPage")));
+        }
+
+        private string CloseMessageBoxes(Action action)
+        {
             string message = null;
             System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
             closer.Tick += delegate
@@ -87,7 +99,7 @@ namespace FenriTra.Tests
                 }
             };
             closer.Start();
-            Get<Button>(button).PerformClick();
+            action();
             closer.Stop();
             return message;
         }
@@ -108,20 +120,33 @@ namespace FenriTra.Tests
             return Get<Control>(page).Visible;
         }
 
-        /// <summary>Connects, ticks the named folders, picks the export option and exports into
-        /// a new folder; returns that folder once the export has started.</summary>
+        /// <summary>Connects and exports into a new folder; returns that folder once the export
+        /// has started.</summary>
         public string StartExport(int option, params string[] folders)
         {
             Xunit.Assert.Null(Connect(Account, "secret"));
+            string output = NewFolder();
+            Export(option, output, folders);
+            return output;
+        }
+
+        public static string NewFolder()
+        {
+            string output = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fenritra-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(output);
+            return output;
+        }
+
+        /// <summary>From the folder page: ticks the named folders, picks the export option and
+        /// exports into output.</summary>
+        public void Export(int option, string output, params string[] folders)
+        {
             foreach (UserMailBoxFolder folder in Form.userMailBoxFolder)
                 folder.FolderNode.Checked = folders.Contains(folder.FolderName);
             Click("nextButton");
             Get<Paravit.FastObjectListView>("exportOptionsList").SelectedIndex = option;
-            string output = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fenritra-" + Guid.NewGuid().ToString("N"));
-            System.IO.Directory.CreateDirectory(output);
             Get<TextBox>("outputPathTextBox").Text = output;
             Xunit.Assert.Null(Click("exportButton"));
-            return output;
         }
     }
 }

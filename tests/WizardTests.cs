@@ -3,6 +3,8 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using MailKit;
+using MailKit.Net.Imap;
 using Xunit;
 
 namespace FenriTra.Tests
@@ -75,11 +77,32 @@ namespace FenriTra.Tests
             Wizard.Run(wizard =>
             {
                 string output = wizard.StartExport(option, "INBOX", "Projects");
-                wizard.PumpUntil(() => wizard.OnPage("finishPage"));
+                Assert.Null(wizard.Finish());
                 string[] written = Directory.GetFiles(output, "*", SearchOption.AllDirectories).OrderBy(path => path).ToArray();
                 Assert.Equal(files, string.Join(" ", written.Select(path => path.Substring(output.Length + 1))));
                 Assert.All(written, path => Assert.Matches(content, File.ReadAllText(path, Encoding.GetEncoding(28591))));
             });
+        }
+
+        [Fact]
+        public void AFolderThatCannotBeListedAndAMessageThatCannotBeSavedAreReportedAtTheEnd()
+        {
+            using (ImapClient client = new ImapClient())
+            {
+                client.Connect("localhost", 993, true);
+                client.Authenticate(Wizard.Account, "secret");
+                IMailFolder gone = client.GetFolder(client.PersonalNamespaces[0]).Create("Gone", true);
+                Wizard.Run(wizard =>
+                {
+                    Assert.Null(wizard.Connect(Wizard.Account, "secret"));
+                    gone.Delete();
+                    string output = Wizard.NewFolder();
+                    Directory.CreateDirectory(Path.Combine(output, "Inbox", "0.eml"));
+                    wizard.Export(1, output, "Gone", "INBOX");
+                    Assert.StartsWith("Folders or messages not saved: 2.", wizard.Finish());
+                    Assert.True(File.Exists(Path.Combine(output, "Inbox", "1.eml")));
+                });
+            }
         }
 
         [Fact]
@@ -88,7 +111,7 @@ namespace FenriTra.Tests
             Wizard.Run(wizard =>
             {
                 string output = wizard.StartExport(1, "Bulk");
-                wizard.PumpUntil(() => wizard.OnPage("finishPage"));
+                Assert.Null(wizard.Finish());
                 Assert.Equal(31, Directory.GetFiles(Path.Combine(output, "Bulk")).Length);
             });
         }
@@ -102,7 +125,7 @@ namespace FenriTra.Tests
                 string designerText = cpuLabel.Text;
                 wizard.StartExport(1, "Bulk");
                 wizard.PumpUntil(() => cpuLabel.Text != designerText && cpuLabel.Text.EndsWith(StringTable.Strings.Get(1820)), 20);
-                wizard.PumpUntil(() => wizard.OnPage("finishPage"));
+                Assert.Null(wizard.Finish());
             });
         }
     }
