@@ -566,7 +566,7 @@ namespace FenriTra
         /// <summary>
         /// True only for the exact, case-sensitive text "Microsoft Edge".
         /// </summary>
-        private static bool IsAffirmative(string text)
+        private static bool IsMicrosoftEdge(string text)
         {
             bool retVal = false;
             if (text.Equals(@"Microsoft Edge"))

@@ -179,14 +179,14 @@ namespace FenriTra
 
   private void UpdateCpuDisplay(Object o)
   {
-   int cpu_percentage = getCPUCOunter();
+   int cpu_percentage = GetCpuUsage();
 
    controlUpdater(cpuProgressBar, cpu_percentage.ToString());
    controlUpdater(cpuLabel, cpu_percentage.ToString() + StringTable.Strings.Get(1820));
 
   }
 
-  public int getCPUCOunter()
+  public int GetCpuUsage()
   {
    using (PerformanceCounter PC = new PerformanceCounter(StringTable.Strings.Get(1826), StringTable.Strings.Get(1848), StringTable.Strings.Get(1884)))
    {
@@ -229,50 +229,50 @@ namespace FenriTra
    StartSoftwareCheck();
    backButton.Enabled = false;
    nextButton.Enabled = true;
-   Read_Data_MapData();
+   LoadServerTypes();
    int rindex = versionComboBox.FindString(StringTable.Strings.Get(1742));
    versionComboBox.SelectedIndex = rindex;
 
-   ExportDataOption exphoinfo = new ExportDataOption();
-   exphoinfo.exportcheck = true;
-   exphoinfo.ExportOption = StringTable.Strings.Get(1900);
-   exphoinfo.ExportDesc = StringTable.Strings.Get(1910);
-   exportOptions.Add(exphoinfo);
+   ExportDataOption exportOption = new ExportDataOption();
+   exportOption.exportcheck = true;
+   exportOption.ExportOption = StringTable.Strings.Get(1900);
+   exportOption.ExportDesc = StringTable.Strings.Get(1910);
+   exportOptions.Add(exportOption);
 
-   exphoinfo = new ExportDataOption();
-   exphoinfo.ExportOption = StringTable.Strings.Get(1956);
-   exphoinfo.ExportDesc = StringTable.Strings.Get(1966);
-   exportOptions.Add(exphoinfo);
+   exportOption = new ExportDataOption();
+   exportOption.ExportOption = StringTable.Strings.Get(1956);
+   exportOption.ExportDesc = StringTable.Strings.Get(1966);
+   exportOptions.Add(exportOption);
 
-   exphoinfo = new ExportDataOption();
-   exphoinfo.ExportOption = StringTable.Strings.Get(2030);
-   exphoinfo.ExportDesc = StringTable.Strings.Get(2042);
-   exportOptions.Add(exphoinfo);
+   exportOption = new ExportDataOption();
+   exportOption.ExportOption = StringTable.Strings.Get(2030);
+   exportOption.ExportDesc = StringTable.Strings.Get(2042);
+   exportOptions.Add(exportOption);
 
-   exphoinfo = new ExportDataOption();
-   exphoinfo.ExportOption = StringTable.Strings.Get(2098);
-   exphoinfo.ExportDesc = StringTable.Strings.Get(2108);
-   exportOptions.Add(exphoinfo);
+   exportOption = new ExportDataOption();
+   exportOption.ExportOption = StringTable.Strings.Get(2098);
+   exportOption.ExportDesc = StringTable.Strings.Get(2108);
+   exportOptions.Add(exportOption);
 
-   exphoinfo = new ExportDataOption();
-   exphoinfo.ExportOption = StringTable.Strings.Get(2162);
-   exphoinfo.ExportDesc = StringTable.Strings.Get(2174);
-   exportOptions.Add(exphoinfo);
+   exportOption = new ExportDataOption();
+   exportOption.ExportOption = StringTable.Strings.Get(2162);
+   exportOption.ExportDesc = StringTable.Strings.Get(2174);
+   exportOptions.Add(exportOption);
 
-   exphoinfo = new ExportDataOption();
-   exphoinfo.ExportOption = StringTable.Strings.Get(2222);
-   exphoinfo.ExportDesc = StringTable.Strings.Get(2236);
-   exportOptions.Add(exphoinfo);
+   exportOption = new ExportDataOption();
+   exportOption.ExportOption = StringTable.Strings.Get(2222);
+   exportOption.ExportDesc = StringTable.Strings.Get(2236);
+   exportOptions.Add(exportOption);
 
-   exphoinfo = new ExportDataOption();
-   exphoinfo.ExportOption = StringTable.Strings.Get(2286);
-   exphoinfo.ExportDesc = StringTable.Strings.Get(2296);
-   exportOptions.Add(exphoinfo);
+   exportOption = new ExportDataOption();
+   exportOption.ExportOption = StringTable.Strings.Get(2286);
+   exportOption.ExportDesc = StringTable.Strings.Get(2296);
+   exportOptions.Add(exportOption);
 
-   exphoinfo = new ExportDataOption();
-   exphoinfo.ExportOption = StringTable.Strings.Get(2342);
-   exphoinfo.ExportDesc = StringTable.Strings.Get(2354);
-   exportOptions.Add(exphoinfo);
+   exportOption = new ExportDataOption();
+   exportOption.ExportOption = StringTable.Strings.Get(2342);
+   exportOption.ExportDesc = StringTable.Strings.Get(2354);
+   exportOptions.Add(exportOption);
 
 
    this.exportOptionsList.AddObjects(exportOptions);
@@ -500,7 +500,7 @@ namespace FenriTra
    return sBuilder.ToString();
   }
 
-  private void Read_Data_MapData()
+  private void LoadServerTypes()
   {
    versionComboBox.Items.Add(selectedServerType);
   }
