@@ -84,14 +84,12 @@ namespace FenriTra
                     // "user\Folder/Sub" becomes "\Folder\Sub".
                     folderPath = folderPath.Replace("\\", "/");
                     folderPath = folderPath.Replace("/", "\\");
-                    folderPath = folderPath.Replace("\\", "\\");
                     folderPath = folderPath.Replace("[IMAP]", "");
                     folderPath = folderPath.Replace("INBOX", "Inbox");
                     // Strips leading dots left over from dot-separated server paths, so ".Sent"
                     // becomes "Sent".
                     Regex rgx = new Regex(@"^\.*");
-                    string result = rgx.Replace(folderPath, "");
-                    folderPath = result;
+                    folderPath = rgx.Replace(folderPath, "");
                     if (ExportFormat == ".pst")
                     {
                         // Each checked folder gets its own PST folder, and pstFolder is then used
@@ -568,12 +566,7 @@ namespace FenriTra
         /// </summary>
         private static bool IsMicrosoftEdge(string text)
         {
-            bool retVal = false;
-            if (text.Equals(@"Microsoft Edge"))
-            {
-                retVal = true;
-            }
-            return retVal;
+            return text.Equals(@"Microsoft Edge");
         }
 
         private void InstallCertificateCallback()
@@ -607,11 +600,10 @@ namespace FenriTra
                         var name = childFolderInfo.Name;
                         // Server names may use '/' or '.' as the hierarchy separator, so the last
                         // segment is taken as the display name; "INBOX.Sent" shows as "Sent".
-                        string[] ar = name.Split('/', '.');
-                        if (ar.Count() > 1)
+                        string[] nameParts = name.Split('/', '.');
+                        if (nameParts.Count() > 1)
                         {
-                            int count = ar.Count() - 1;
-                            name = ar[count];
+                            name = nameParts[nameParts.Count() - 1];
                         }
 
                         var iconIndex = GetFolderImageIndex(name, "Folder");

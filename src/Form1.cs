@@ -230,8 +230,7 @@ namespace FenriTra
    backButton.Enabled = false;
    nextButton.Enabled = true;
    LoadServerTypes();
-   int rindex = versionComboBox.FindString(StringTable.Strings.Get(1742));
-   versionComboBox.SelectedIndex = rindex;
+   versionComboBox.SelectedIndex = versionComboBox.FindString(selectedServerType);
 
    ExportDataOption exportOption = new ExportDataOption();
    exportOption.exportcheck = true;
