@@ -506,6 +506,8 @@ namespace FenriTra
                 ReleaseStore();
             }
 
+            string report = failures.Count == 0 ? "All Folders are downloaded. " : "Folders or messages not saved: " + failures.Count + ". The first: " + failures[0];
+
             if (this.InvokeRequired)
             {
                 this.Invoke(new MethodInvoker(delegate
@@ -515,12 +517,12 @@ namespace FenriTra
                 OpenOutputFolder();
                 wizard.ClickNext();
                 nextButton.Text = "Convert";
-                messageLabel.Text = failures.Count == 0 ? "All Folders are downloaded. " : "Folders or messages not saved: " + failures.Count + ". The first: " + failures[0];
+                messageLabel.Text = report;
                 nextButton.Enabled = true;
                 backButton.Enabled = false;
                 if (failures.Count > 0)
                 {
-                    MessageBox.Show(messageLabel.Text);
+                    MessageBox.Show(report);
                 }
             }));
             }
@@ -529,12 +531,12 @@ namespace FenriTra
                 OpenOutputFolder();
                 wizard.ClickNext();
                 nextButton.Text = "Convert";
-                messageLabel.Text = failures.Count == 0 ? "All Folders are downloaded. " : "Folders or messages not saved: " + failures.Count + ". The first: " + failures[0];
+                messageLabel.Text = report;
                 nextButton.Enabled = true;
                 backButton.Enabled = false;
                 if (failures.Count > 0)
                 {
-                    MessageBox.Show(messageLabel.Text);
+                    MessageBox.Show(report);
                 }
             }
         }
